@@ -1,0 +1,3 @@
+namespace TelroTor {
+	public enum StatusValue { Success = 0 };
+}

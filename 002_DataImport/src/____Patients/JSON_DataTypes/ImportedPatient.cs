@@ -1,0 +1,9 @@
+namespace Data_Import
+{
+    class ImportedPatient
+    {
+        public HologicPatient HologicImport;
+        public LunarPatient LunarImport;
+    }
+
+}
