@@ -12,5 +12,14 @@ namespace Data_Import.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("DataSource=localhost;Database=C:\\IlluminatusDXA\\db\\ELRALIN.FDB;User=SYSDBA;Password=masterkey")]
+        public string ElralinConnection {
+            get {
+                return ((string)(this["ElralinConnection"]));
+            }
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace Data_Import
         private readonly Dictionary<string, string> FormText;
         public SqlConnFields ConnFields;
         // ReSharper disable once InconsistentNaming
-        private const string ConnectionSQLServer = "Provider=SQLOLEDB;Server={0};Database={1};User ID={2};Password={3}";
+        internal const string ConnectionSQLServer = "Provider=SQLOLEDB;Server={0};Database={1};User ID={2};Password={3}";
 
         private IContainer components = null;
         private Label TitleText;
