@@ -7,7 +7,8 @@ namespace TelroTor {
 	public static class AdvancedCryptolol {
 
 		/// <summary>
-		/// Encrypts a text with a key (AES, CBC) and returns it as Base64. The same text and key always give the same result.
+		/// Encrypts a text with a key (AES, CBC) and returns it as Base64. The same text and key always give the same result
+		/// (the IV comes from the key), so a stored password can be compared with a new one.
 		/// </summary>
 		/// <param name="text">The text to encrypt</param>
 		/// <param name="key">The key text</param>

@@ -223,16 +223,18 @@ namespace Data_Import
                 string sqlCmd = "Select D.SNO,I.OBJECTID,I.CREATION from CAT1D D " +
                                 "inner join CAT1I I on D.SNO=I.SNO where I.OBJECTTYPE='SCD' AND D.Qno=@QNO";
 
-                FbCommand fbCommand = new FbCommand(sqlCmd, fbConnection);
-                fbCommand.Parameters.Add("@QNO", Qno);
+                using (FbCommand fbCommand = new FbCommand(sqlCmd, fbConnection))
+                {
+                    fbCommand.Parameters.Add("@QNO", Qno);
 
-                FbDataReader fbDataReader = fbCommand.ExecuteReader();
+                    using (FbDataReader fbDataReader = fbCommand.ExecuteReader())
+                    {
+                        ScanCount = 0;
 
-                ScanCount = 0;
-
-                while (fbDataReader.Read())
-                    ScanCount++;
-
+                        while (fbDataReader.Read())
+                            ScanCount++;
+                    }
+                }
             }
             catch (Exception ex)
             {

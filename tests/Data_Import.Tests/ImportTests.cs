@@ -175,6 +175,8 @@ namespace Data_Import.Tests
                 Assert.Equal(MatchResult.PartialMismatch, Search.FindMatchingID(Conn, Imported, ref Elralin, out Qno, out Existing));
                 Assert.Equal(Born, Elralin.BirthDate);
                 Assert.Equal(1, Search.GetScanCountFromQno(Conn, 5));
+                // the count leaves no reader open: only the transaction of this query is left
+                Assert.Equal(1, Convert.ToInt32(TestSupport.Execute(Conn, "SELECT COUNT(*) FROM MON$TRANSACTIONS WHERE MON$ATTACHMENT_ID = CURRENT_CONNECTION")));
 
                 Conn.Close();
                 Assert.Equal(MatchResult.ErrorState, Search.FindMatchingID(Conn, Imported, ref Elralin, out Qno, out Existing));
