@@ -7,12 +7,12 @@ namespace TelroTor {
 		/// <summary>
 		/// Calculate K5 or T5 (kidney number or TOBEC number)
 		/// </summary>
-		/// <param name="v1">sex (1 for male, 0 for female)</param>
-		/// <param name="v2">weight in kilograms</param>
-		/// <param name="v3">height in meters</param>
-		/// <param name="v4">age in decades</param>
-		public static double Calc_K5_T5(double v1, double v2, double v3, double v4) {
-			return (v1 * 1) + (v2 * 10) + (v3 * 15) + (.5 * v4);
+		/// <param name="sex">sex (1 for male, 0 for female)</param>
+		/// <param name="weight">weight in kilograms</param>
+		/// <param name="height">height in meters</param>
+		/// <param name="age">age in decades</param>
+		public static double Calc_K5_T5(double sex, double weight, double height, double age) {
+			return (sex * 1) + (weight * 10) + (height * 15) + (.5 * age);
 		}
 
 		public static bool CalculateWBResults(double bmc, double lean, double fat, out double siri, out double brozek

@@ -47,44 +47,44 @@ namespace Data_Import
         }
 
         // Populate patient data in the conflict table
-        public void SetPatientData(PatientBase JPat, PatientBase NPat, int JScanCount = -1, int NScanCount = -1)
+        public void SetPatientData(PatientBase JsonPat, PatientBase ElralinPat, int JsonScanCount = -1, int ElralinScanCount = -1)
         {
             // The name may only be stored in DICOM format with ^ 
             // Parse if necessary and pass the ^ as delimiter
-            string JName = JPat.Last_Name;
-            string NName = NPat.Last_Name;
+            string JsonName = JsonPat.Last_Name;
+            string ElralinName = ElralinPat.Last_Name;
 
-            if (JName.Contains("^") && !JName.Contains("="))
-                JName = Strings.DicomNameToString(JName);
+            if (JsonName.Contains("^") && !JsonName.Contains("="))
+                JsonName = Strings.DicomNameToString(JsonName);
 
-            if (NName.Contains("^") && !NName.Contains("="))
-                NName = Strings.DicomNameToString(NName);
+            if (ElralinName.Contains("^") && !ElralinName.Contains("="))
+                ElralinName = Strings.DicomNameToString(ElralinName);
 
             PatTable.Rows.Clear();
             PatTable.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             PatTable.RowHeadersVisible = false;
 
-            PatTable.Rows.Add(new object[] { FormText["PatientID"], NPat.PatientID, JPat.PatientID });
-            PatTable.Rows.Add(new object[] { FormText["PatientName"], NName, JName });
-            PatTable.Rows.Add(new object[] { FormText["DateOfBirth"], NPat.BirthDate.ToShortDateString(), JPat.BirthDate.ToShortDateString() });
-            PatTable.Rows.Add(new object[] { FormText["Sex"], NPat.Sex.ToString(), JPat.Sex.ToString() });
+            PatTable.Rows.Add(new object[] { FormText["PatientID"], ElralinPat.PatientID, JsonPat.PatientID });
+            PatTable.Rows.Add(new object[] { FormText["PatientName"], ElralinName, JsonName });
+            PatTable.Rows.Add(new object[] { FormText["DateOfBirth"], ElralinPat.BirthDate.ToShortDateString(), JsonPat.BirthDate.ToShortDateString() });
+            PatTable.Rows.Add(new object[] { FormText["Sex"], ElralinPat.Sex.ToString(), JsonPat.Sex.ToString() });
 
             // number of scans - from Q if scans have been imported, or -1 for record not imported (don't bother)
-            if (JScanCount > 0 || NScanCount > 0)
+            if (JsonScanCount > 0 || ElralinScanCount > 0)
             {
-                string JScanC = "";
-                string NScanC = "";
+                string JsonScanText = "";
+                string ElralinScanText = "";
 
-                if (JScanCount >= 0)
-                    JScanC = JScanCount.ToString();
+                if (JsonScanCount >= 0)
+                    JsonScanText = JsonScanCount.ToString();
 
-                if (NScanCount >= 0)
-                    NScanC = NScanCount.ToString();
+                if (ElralinScanCount >= 0)
+                    ElralinScanText = ElralinScanCount.ToString();
 
-                PatTable.Rows.Add(new object[] { FormText["NumberOfScans"], NScanC, JScanC });
+                PatTable.Rows.Add(new object[] { FormText["NumberOfScans"], ElralinScanText, JsonScanText });
             }
 
-            NewPatID.Text = string.Format(FormText["NewID"], NPat.PatientID + "_imp");
+            NewPatID.Text = string.Format(FormText["NewID"], ElralinPat.PatientID + "_imp");
         }
 
         // Edit text to be displayed based on localization file selected by user in config
@@ -183,16 +183,16 @@ namespace Data_Import
                         ExistingData = fbDataReader.GetString(5).Trim();
 
                     // The name is usually read and stored in DICOM format with ^ 
-                    string JName = JsonPat.Last_Name;
-                    string NName = ElralinPat.Last_Name;
+                    string JsonName = JsonPat.Last_Name;
+                    string ElralinName = ElralinPat.Last_Name;
 
-                    if (JName.Contains("^") && !JName.Contains("="))
-                        JName = Strings.DicomNameToString(JName);
+                    if (JsonName.Contains("^") && !JsonName.Contains("="))
+                        JsonName = Strings.DicomNameToString(JsonName);
 
-                    if (NName.Contains("^") && !NName.Contains("="))
-                        NName = Strings.DicomNameToString(NName);
+                    if (ElralinName.Contains("^") && !ElralinName.Contains("="))
+                        ElralinName = Strings.DicomNameToString(ElralinName);
 
-                    if (JsonPat.PatientID == ElralinPat.PatientID && NName == JName &&
+                    if (JsonPat.PatientID == ElralinPat.PatientID && ElralinName == JsonName &&
                         ElralinPat.BirthDate.Date == JsonPat.BirthDate.Date && ElralinPat.Sex == JsonPat.Sex)
                         return MatchResult.FullMatch;
                     else

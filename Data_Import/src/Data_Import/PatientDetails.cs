@@ -51,10 +51,10 @@ namespace Data_Import
         /// Populates the form with the patient's data.
         /// </summary>
         /// <param name="ImpAct">Action suggested by the caller based on database search results.</param>
-        /// <param name="JPat">The new record to insert.</param>
-        /// <param name="JScanCount">How many scans are affected by this change?</param>
+        /// <param name="JsonPat">The new record to insert.</param>
+        /// <param name="JsonScanCount">How many scans are affected by this change?</param>
         /// <param name="ShowScanCount">Show the scan count row - MUST be set to false for destination records.</param>
-        public void SetPatientData(ImportAction ImpAct, PatientBase JPat, int JScanCount,bool ShowScanCount = true)
+        public void SetPatientData(ImportAction ImpAct, PatientBase JsonPat, int JsonScanCount,bool ShowScanCount = true)
         {
             UserAction = ImpAct;
 
@@ -67,7 +67,7 @@ namespace Data_Import
                 PatExistsLabel.Visible = false;
 
 
-            string PatName = JPat.Last_Name;
+            string PatName = JsonPat.Last_Name;
             if (PatName.Contains("^") && !(PatName.Contains("=")))
                 PatName = TelroTor.Strings.DicomNameToString(PatName);
 
@@ -75,12 +75,12 @@ namespace Data_Import
             PatTable.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             PatTable.RowHeadersVisible = false;
             PatTable.ColumnHeadersVisible = false;
-            PatTable.Rows.Add(FormText["PatientID"], JPat.PatientID);
+            PatTable.Rows.Add(FormText["PatientID"], JsonPat.PatientID);
             PatTable.Rows.Add(FormText["PatientName"], PatName);
-            PatTable.Rows.Add(FormText["DateOfBirth"], JPat.BirthDate.ToShortDateString());
-            PatTable.Rows.Add(FormText["Sex"], JPat.Sex.ToString());
+            PatTable.Rows.Add(FormText["DateOfBirth"], JsonPat.BirthDate.ToShortDateString());
+            PatTable.Rows.Add(FormText["Sex"], JsonPat.Sex.ToString());
             if (ShowScanCount)
-                PatTable.Rows.Add(FormText["NumberOfScans"], JScanCount.ToString());
+                PatTable.Rows.Add(FormText["NumberOfScans"], JsonScanCount.ToString());
 
         }
 

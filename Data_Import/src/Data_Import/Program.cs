@@ -33,8 +33,8 @@ namespace Data_Import
                         string ThisLine = Streamer.ReadLine();
                         if (ThisLine.Length > 3 && ThisLine[0] != '#' && ThisLine.IndexOf('=') > 0)
                         {
-                            string[] Section = ThisLine.Split('=');
-                            FormText.Add(Section[0], Section[1]);
+                            string[] KeyValue = ThisLine.Split('=');
+                            FormText.Add(KeyValue[0], KeyValue[1]);
                         }
                     }
                 }
