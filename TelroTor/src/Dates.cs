@@ -10,8 +10,7 @@ namespace TelroTor {
 		/// Converts a date to a UINT32
 		/// </summary>
 		public static uint DateTimeToUInt32(DateTime date) {
-			uint retvalue = (uint)date.Day + (uint)date.Month * 100 + (uint)date.Year * 10000;
-			return retvalue;
+			return (uint)date.Day + (uint)date.Month * 100 + (uint)date.Year * 10000;
 		}
 
 		/// <summary>
@@ -22,8 +21,7 @@ namespace TelroTor {
 			int year = (int)(datevalue / 10000);
 			int month = (int)((datevalue - (year * 10000)) / 100);
 			int day = (int)(datevalue % 100);
-			DateTime retvalue = new DateTime(year, month, day).Date;
-			return retvalue;
+			return new DateTime(year, month, day);
 		}
 
 		public static TimeSpan UInt32ToTimeSpan(uint timevalue) {
@@ -34,7 +32,7 @@ namespace TelroTor {
 		}
 
 		public static uint TimeSpanToUInt32(TimeSpan time) {
-			return (uint)((uint)time.Hours * 10000 + (uint)time.Minutes * 100 + (uint)time.Seconds);
+			return (uint)time.Hours * 10000 + (uint)time.Minutes * 100 + (uint)time.Seconds;
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace TelroTor {
 
 		public static string VersionString(uint verno) {
 			string retvalue = string.Format("{0}.{1}.{2}", (verno >> 8) & 0x0f, (verno >> 4) & 0x0f, verno & 0x0f);
-			uint revno = (uint)'a' - 1;
+			uint revno = 'a' - 1;
 			revno += verno >> 12;
 			if ((verno & 0xf000) != 0)
 				retvalue += ((char)revno).ToString();
@@ -63,7 +63,7 @@ namespace TelroTor {
 		}
 
 		public static string FileSizeToString(long filesize) {
-			double val = (double)filesize;
+			double val = filesize;
 			int stage = 0;
 			if (val < 0) val = 0;
 			while (val >= 1024d && stage < 5) {

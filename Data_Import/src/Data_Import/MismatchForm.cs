@@ -215,7 +215,7 @@ namespace Data_Import
         {
             int ScanCount = -1;
 
-            if (fbConnection.State != System.Data.ConnectionState.Open)
+            if (fbConnection.State != ConnectionState.Open)
                 return ScanCount;
 
             try

@@ -69,7 +69,7 @@ namespace Data_Import
 
             string PatName = JsonPat.Last_Name;
             if (PatName.Contains("^") && !(PatName.Contains("=")))
-                PatName = TelroTor.Strings.DicomNameToString(PatName);
+                PatName = Strings.DicomNameToString(PatName);
 
             PatTable.Rows.Clear();
             PatTable.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;

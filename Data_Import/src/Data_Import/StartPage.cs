@@ -11,8 +11,6 @@ using OACTools = TelroTor.OACTools;
 using FM_SET = ElralinFM.FM_SET;
 using ParadoxReader;
 
-#pragma warning disable CS0162
-
 namespace Data_Import {
     public class StartPage : Form {
         public ImportDbType DbType;
@@ -73,10 +71,10 @@ namespace Data_Import {
 
         private void TextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == 13) {
+            if (e.KeyChar == (char)Keys.Enter) {
                 e.Handled = true;
                 ProcessLogin();
-            } else if (e.KeyChar == 27) {
+            } else if (e.KeyChar == (char)Keys.Escape) {
                 DialogResult = DialogResult.Cancel;
                 Close();
             }
@@ -355,4 +353,3 @@ namespace Data_Import {
         }
     }
 }
-#pragma warning restore CS0162
